@@ -555,7 +555,7 @@ namespace MyLib2018
 		/// <param name="ip">IP地址</param>
 		/// <param name="atCmd">待发送AT命令</param>
 		/// <param name="stat">当前状态</param>
-		public static void SendGetCmd(string mac, string ip, string atCmd, CIxOxCfg.enExeStatus stat)
+		public static void SendGetCmd(string mac, string ip, string atCmd, enExeStatus stat)
 		{
 
 			System.Net.IPEndPoint ep = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_radioIP), 5000);
@@ -595,7 +595,7 @@ namespace MyLib2018
 		/// <param name="stat">当前状态</param>
 		/// <param name="atCmd">待发送AT命令</param>
 		/// <param name="getParam">返回JSON包含有待下发值的类指针</param> 
-		public static void SendSetCmd(string mac, string ip, CIxOxCfg.enExeStatus stat, string atCmd, CIxOxCfg.SetGetDelegate getParam)
+		public static void SendSetCmd(string mac, string ip, enExeStatus stat, string atCmd, CIxOxCfg.SetGetDelegate getParam)
 		{
 			CIxOxCfg.exeStatus = stat;
 			System.Net.IPEndPoint ep = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_radioIP), 5000);
@@ -615,7 +615,7 @@ namespace MyLib2018
 		/// <param name="atCmd">待发送AT命令</param>
 		/// <param name="getParam">返回JSON包含有待下发值的类指针</param>
 		/// <param name="action">命令参数可不填</param>
-		public static void SendSetCmd(string mac, string ip, CIxOxCfg.enExeStatus stat, string atCmd, CIxOxCfg.SetGetDelegate getParam, string action = null)
+		public static void SendSetCmd(string mac, string ip, enExeStatus stat, string atCmd, CIxOxCfg.SetGetDelegate getParam, string action = null)
 		{
 			CIxOxCfg.exeStatus = stat;
 			System.Net.IPEndPoint ep = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(_radioIP), 5000);
