@@ -27,4 +27,13 @@ public class Tcp232Tests : ModuleTests
     protected override void Manual(string mac, string atCmd) { CTCP232._currSelectMac = mac; CTCP232.ManualSendAtCmd(atCmd); }
     protected override string GetStringVal(string recCmd) => CTCP232.GetStringVal(recCmd);
 
+    [Fact]
+    public void ReadTimeSw_hands_switch_1_to_its_callback()
+    {
+        CTCP232._currSelectMac = First;
+        CTCP232.ReadTimeSw();
+        Assert.Equal(new[] { "TIMESW=1,1,TIMESW" }, ShownUntil("TIMESW"));
+        CTCP232.ReadTimeSw("x");
+        Assert.Equal(new[] { "TIMESW2=1,3,TIMESW" }, ShownUntil("TIMESW2"));
+    }
 }

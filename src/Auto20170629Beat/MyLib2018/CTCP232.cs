@@ -306,6 +306,12 @@ namespace MyLib2018
 
                     AskGetCmd(recCmd, "+UHEARTDT:", SetGetUhearTDT);
                     break;
+                case enExeStatus.GETTIMESWASK:
+                    AskGetCmd(recCmd, "+TIMESW:", SetGetTimeSw);
+                    break;
+                case enExeStatus.GETTIMESW2ASK:
+                    AskGetCmd(recCmd, "+TIMESW:", SetGetTimeSw2);
+                    break;
                 case enExeStatus.SETDHCPASK:
 
                     AskSendSetCmd(recCmd);
