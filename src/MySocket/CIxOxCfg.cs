@@ -137,33 +137,39 @@ namespace MyLib2018
 			System.Net.IPEndPoint ep = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
 			while (true)
 			{
-				string recCmd;
-				recCmd = MyConvert.ByteArrayToString(udp.Receive(ref ep));
-
-				if (recCmd == null || recCmd.Length < 18) continue; //不足<MAC地址>长度的数据直接丢弃
-				string mac = recCmd.Substring(1, 17);
-				if (exeStatus == enExeStatus.RADIO)
+				try
 				{
-					if (recCmd.Contains("OK\r\n"))
-					{
-						AskRadioAT(recCmd, mac, ep.Address.ToString());
-						Thread.Sleep(10);
-						GetDeviceName(mac, ep.Address.ToString()); //获取设备命名
-					}
-					else if (recCmd.Contains("+NAME:"))
-					{
-						Thread.Sleep(10);
-						AskGetDeviceName(recCmd, mac);
-					}
-					else if (recCmd.Contains("+LINKSTAT:"))
-					{
-						AskGetLinkStat(recCmd, mac);
+					string recCmd;
+					recCmd = MyConvert.ByteArrayToString(udp.Receive(ref ep));
 
+					if (recCmd == null || recCmd.Length < 18) continue; //不足<MAC地址>长度的数据直接丢弃
+					string mac = recCmd.Substring(1, 17);
+					if (exeStatus == enExeStatus.RADIO)
+					{
+						if (recCmd.Contains("OK\r\n"))
+						{
+							AskRadioAT(recCmd, mac, ep.Address.ToString());
+							Thread.Sleep(10);
+							GetDeviceName(mac, ep.Address.ToString()); //获取设备命名
+						}
+						else if (recCmd.Contains("+NAME:"))
+						{
+							Thread.Sleep(10);
+							AskGetDeviceName(recCmd, mac);
+						}
+						else if (recCmd.Contains("+LINKSTAT:"))
+						{
+							AskGetLinkStat(recCmd, mac);
+
+						}
+					}
+					else
+					{
+						ProssData(mac, ep.Address.ToString(), recCmd);  //根据状态机判断相应命令
 					}
 				}
-				else
+				catch (Exception) //接收或处理出错时不退出线程，继续接收
 				{
-					ProssData(mac, ep.Address.ToString(), recCmd);  //根据状态机判断相应命令
 				}
 			}
 		}

@@ -13,6 +13,7 @@ public abstract class ModuleTests : IDisposable
 {
     protected const string First = "00:0A:35:00:00:01", Second = "00:0A:35:00:00:02";
     readonly Process device;
+    readonly Type cls;
     readonly List<string> Shown = new List<string>(); // "KEY=value" as each SetGet* callback was given it
     readonly List<string> Messages = new List<string>(); // what DisplayMsg was given
     readonly Dictionary<string, string> Values = new Dictionary<string, string>(); // what the callbacks give to send
@@ -21,6 +22,7 @@ public abstract class ModuleTests : IDisposable
     // Starts the stand-in and hands in a SetGet* callback for each of the class's fields
     protected ModuleTests(Type cls)
     {
+        this.cls = cls;
         device = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AtDevice.exe"))
         { UseShellExecute = false, RedirectStandardOutput = true });
         device.StandardOutput.ReadLine(); // listening
@@ -106,6 +108,19 @@ public abstract class ModuleTests : IDisposable
         Search();
         Assert.True(Wait.Until(() => Listed != null));
         Assert.Equal(new[] { First + " 127.0.0.1 Module1 在线", Second + " 127.0.0.1 Module2 离线" }, Listed);
+    }
+
+    [Fact]
+    public void The_receive_thread_goes_on_when_a_callback_throws()
+    {
+        bool thrown = false; // as a window's control throws when touched from another thread
+        Action<bool> fail = flag => { thrown = true; throw new InvalidOperationException(); };
+        FieldInfo enable = cls.GetField("controlsEnable");
+        enable.SetValue(null, Delegate.CreateDelegate(enable.FieldType, fail.Target, fail.Method));
+        Read(First);
+        Assert.True(Wait.Until(() => thrown));
+        Search();
+        Assert.True(Wait.Until(() => Listed != null));
     }
 
     [Fact]

@@ -118,33 +118,39 @@ namespace MyLib2018
             //一直接收
             while (true)
             {
-                //接收数据
-                string recCmd= MyConvert.ByteArrayToString(udp.Receive(ref ieptemp));
-                if (recCmd == null || recCmd.Length < 18)
-                    continue;
-                string mac = recCmd.Substring(1, 17);
-                if (exeStatus == (enExeStatus)enExeStatus.RADIO)
+                try
                 {
-                    if (recCmd.Contains("OK\r\n"))//judge接收到的指令中是否含有OK
+                    //接收数据
+                    string recCmd= MyConvert.ByteArrayToString(udp.Receive(ref ieptemp));
+                    if (recCmd == null || recCmd.Length < 18)
+                        continue;
+                    string mac = recCmd.Substring(1, 17);
+                    if (exeStatus == (enExeStatus)enExeStatus.RADIO)
                     {
-                        AskRadioAT(recCmd, mac, ieptemp.Address.ToString()); 
-                        Thread.Sleep(10);
-                        GetDeviceName(mac, ieptemp.Address.ToString());
+                        if (recCmd.Contains("OK\r\n"))//judge接收到的指令中是否含有OK
+                        {
+                            AskRadioAT(recCmd, mac, ieptemp.Address.ToString()); 
+                            Thread.Sleep(10);
+                            GetDeviceName(mac, ieptemp.Address.ToString());
+                        }
+                        else if (recCmd.Contains("+NAME:"))
+                        {
+                            Thread.Sleep(10);
+                            AskGetDeviceName(recCmd, mac);
+                        }
+                        else if (recCmd.Contains("+LINKSTAT:"))
+                        {
+                            AskGetLinkStat(recCmd, mac);
+                        }
                     }
-                    else if (recCmd.Contains("+NAME:"))
+                    else
                     {
-                        Thread.Sleep(10);
-                        AskGetDeviceName(recCmd, mac);
-                    }
-                    else if (recCmd.Contains("+LINKSTAT:"))
-                    {
-                        AskGetLinkStat(recCmd, mac);
+                        //读取参数处理
+                        ProssData(mac, ieptemp.Address.ToString(), recCmd);
                     }
                 }
-                else
+                catch (Exception) //接收或处理出错时不退出线程，继续接收
                 {
-                    //读取参数处理
-                    ProssData(mac, ieptemp.Address.ToString(), recCmd);
                 }
             }
         }
