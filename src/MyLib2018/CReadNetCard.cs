@@ -42,7 +42,7 @@ namespace MyLib2018
 
                 nci.adapter.Id = ni.Id;
 
-                nci.adapter.Name = ni.Name.ToString();
+                nci.adapter.Name = ni.Name;
                 
                 nci.adapter.Description = ni.Description;
                 

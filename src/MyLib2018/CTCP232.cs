@@ -36,9 +36,9 @@ namespace MyLib2018
 
 
 
-        public static enExeStatus exeStatus = (enExeStatus)(enExeStatus.FREE);
+        public static enExeStatus exeStatus = enExeStatus.FREE;
 
-        public static enSoftSystemType softSystemType = (enSoftSystemType)(enSoftSystemType.UpgradeFirmware433Soft);
+        public static enSoftSystemType softSystemType = enSoftSystemType.UpgradeFirmware433Soft;
 
         static public Dictionary<string, CDeviceInfo> _dicCDviceInfo = new Dictionary<string, CDeviceInfo>();
 
@@ -125,7 +125,7 @@ namespace MyLib2018
                     if (recCmd == null || recCmd.Length < 18)
                         continue;
                     string mac = recCmd.Substring(1, 17);
-                    if (exeStatus == (enExeStatus)enExeStatus.RADIO)
+                    if (exeStatus == enExeStatus.RADIO)
                     {
                         if (recCmd.Contains("OK\r\n"))//judge接收到的指令中是否含有OK
                         {
@@ -507,7 +507,7 @@ namespace MyLib2018
            
             IPEndPoint remote = new IPEndPoint(IPAddress.Parse(_radioIP), 5000);
 
-            exeStatus =(enExeStatus) enExeStatus.RADIO;
+            exeStatus = enExeStatus.RADIO;
 
             byte[] bytSend = MyConvert.StringToByteArray("<00:00:00:00:00:00>,<" + GetLocalMAC(csni) + ">,AT\r\n");
 
@@ -605,7 +605,7 @@ namespace MyLib2018
         static public void AskGetDeviceName(string recCmd, string mac)
         {
             
-            if (exeStatus == (enExeStatus)(enExeStatus.RADIO))
+            if (exeStatus == enExeStatus.RADIO)
             {
                 CDeviceInfo deviceInfo;
                 if (!_dicCDviceInfo.TryGetValue(mac, out deviceInfo))
@@ -668,7 +668,7 @@ namespace MyLib2018
             byte[] bytSend = MyConvert.StringToByteArray("<" + mac+">,<" +GetLocalMAC(csni) + ">," + atCmd);
 
             exeStatus = stat;
-            if ( stat != (enExeStatus)(enExeStatus.RADIO) && DisplayMsg != null)
+            if ( stat != enExeStatus.RADIO && DisplayMsg != null)
                 DisplayMsg(atCmd);
             udp.Send(bytSend, bytSend.Length, remote);
 
