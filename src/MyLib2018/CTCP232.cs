@@ -632,15 +632,15 @@ namespace MyLib2018
             deviceInfo.linkStat = GetStringVal(recCmd);
 
 
-            int val = 0;
+            int i = 0;
 
             foreach(CDeviceInfo di in _dicCDviceInfo.Values )
             {
-                val++;
+                i++;
                 if (di.linkStat == null)
                     return;
 
-                if (val == _dicCDviceInfo.Count )
+                if (i == _dicCDviceInfo.Count )
                 {
                     ShowdgvDeviceList(mac);
 

@@ -98,13 +98,13 @@ namespace MyLib2018
         {
             DateTime dtNow = DateTime.Now;
             string s = dtNow.ToString(new System.Globalization.CultureInfo("en-GB"));
-            string year = s.Substring(0, 2);
+            string day = s.Substring(0, 2);
             s = s.Substring(3, s.Length - 3);
 
             string month = s.Substring(0, 2);
             s = s.Substring(3, s.Length - 3);
 
-            string day = s.Substring(2, 2);
+            string year = s.Substring(2, 2);
             s = s.Substring(5, s.Length - 5);
 
             string hour = s.Substring(0, 2);
@@ -114,7 +114,7 @@ namespace MyLib2018
             s = s.Substring(3, s.Length - 3);
 
             string second = s.Substring(0, 2);
-            s = day + month + year + hour + minute + second;
+            s = year + month + day + hour + minute + second;
             return s;
 
         }
@@ -128,12 +128,12 @@ namespace MyLib2018
                 DirectoryInfo dif = new DirectoryInfo("log");
                 dif.Create();
 
-                FileStream ftream = new FileStream("log\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".log", FileMode.Append);
+                FileStream fileStream = new FileStream("log\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".log", FileMode.Append);
                 string s = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:fff") + "   ";
                 byte[] tbyte = System.Text.Encoding.Default.GetBytes(s + logStr + "\r\n");
-                ftream.Write(tbyte, 0, tbyte.Length);
-                ftream.Flush();
-                ftream.Close();
+                fileStream.Write(tbyte, 0, tbyte.Length);
+                fileStream.Flush();
+                fileStream.Close();
             }
         }
         /// <summary>

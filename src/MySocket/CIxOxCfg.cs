@@ -91,12 +91,12 @@ namespace MyLib2018
 		public static string GetLocalMAC(CSimpleNetInfo sni)
 		{
 			string localmac = "00:00:00:00:00:00";
-			foreach (NetCardInfo aa in CReadNetCard._nciList)
+			foreach (NetCardInfo nci in CReadNetCard._nciList)
 			{
-				if (sni.Description == aa.adapter.Description)
+				if (sni.Description == nci.adapter.Description)
 				{
-					string temp = aa.adapter.GetPhysicalAddress;
-					localmac = temp.Substring(0, 2) + ":" + temp.Substring(2, 2) + ":" + temp.Substring(4, 2) + ":" + temp.Substring(6, 2) + ":" + temp.Substring(8, 2) + ":" + temp.Substring(10, 2);
+					string addr = nci.adapter.GetPhysicalAddress;
+					localmac = addr.Substring(0, 2) + ":" + addr.Substring(2, 2) + ":" + addr.Substring(4, 2) + ":" + addr.Substring(6, 2) + ":" + addr.Substring(8, 2) + ":" + addr.Substring(10, 2);
 					break;
 				}
 			}
@@ -111,16 +111,16 @@ namespace MyLib2018
 		}
 		public static string GetStringVal(string recCmd)
 		{
-			string mac;
+			string val;
 			int plusIndex = recCmd.IndexOf('+');
 			if (plusIndex < 0) return string.Empty;
-			mac = recCmd.Substring(plusIndex); //+GATEWAY:DHCP_ON (recCmd数据格式为<xxxxxx>,<xxxxxx>,+GATEWAY:DHCP_ON\r）
-			int colonIndex = mac.IndexOf(':');
+			val = recCmd.Substring(plusIndex); //+GATEWAY:DHCP_ON (recCmd数据格式为<xxxxxx>,<xxxxxx>,+GATEWAY:DHCP_ON\r）
+			int colonIndex = val.IndexOf(':');
 			if (colonIndex < 0) return string.Empty;
-			int crIndex = mac.IndexOf('\r', colonIndex + 1);
+			int crIndex = val.IndexOf('\r', colonIndex + 1);
 			if (crIndex < 0) return string.Empty;
-			mac = mac.Substring(colonIndex + 1, crIndex - colonIndex - 1); //\r\n
-			return mac;
+			val = val.Substring(colonIndex + 1, crIndex - colonIndex - 1); //\r\n
+			return val;
 		}
 		public static void CreateRecThread()
 		{
