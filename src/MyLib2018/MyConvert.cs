@@ -30,16 +30,14 @@ namespace MyLib2018
         /// </summary>
         public static byte[] StringToByteArray(string str)
         {
-            byte[] byteArray = System.Text.Encoding.Default.GetBytes(str);
-            return byteArray;
+            return System.Text.Encoding.Default.GetBytes(str);
         }
         /// <summary>
         /// 字节数组按系统默认编码转字符串
         /// </summary>
         public static string ByteArrayToString(byte[] byteArray)
         {
-            string str = System.Text.Encoding.Default.GetString(byteArray);
-            return str;
+            return System.Text.Encoding.Default.GetString(byteArray);
         }
         public static string ByteArrayToString(byte[] byteArray, int len)
         {
@@ -48,21 +46,18 @@ namespace MyLib2018
             {
                 byteArray1[i] = byteArray[i];
             }
-            string str = System.Text.Encoding.Default.GetString(byteArray1);
-            return str;
+            return System.Text.Encoding.Default.GetString(byteArray1);
         }
         /// <summary>
         /// 字符串转换为ascii字节数组
         /// </summary>
         public static byte[] StringToAsciiByte(string str)
         {
-            byte[] byteArray = System.Text.Encoding.ASCII.GetBytes(str);
-            return byteArray;
+            return System.Text.Encoding.ASCII.GetBytes(str);
         }
         public static string AsciiByteToString(byte[] byteArray)
         {
-            string str = System.Text.Encoding.ASCII.GetString(byteArray);
-            return str;
+            return System.Text.Encoding.ASCII.GetString(byteArray);
         }
         public static string AsciiByteToString(byte[] byteArray, int len)
         {
@@ -71,8 +66,7 @@ namespace MyLib2018
             {
                 byteArray1[i] = byteArray[i];
             }
-            string str = System.Text.Encoding.ASCII.GetString(byteArray1);
-            return str;
+            return System.Text.Encoding.ASCII.GetString(byteArray1);
         }
         public static string UnicodeStringToAsciiStr(string uStr)//uStr为unicode字符串，返回按默认编码的16进制串
         {
